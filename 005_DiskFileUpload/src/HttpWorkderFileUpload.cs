@@ -3,6 +3,11 @@ using System.Text;
 namespace DiskFileUpload
 {
     /// <summary>
+    /// 每次读取请求的body之后触发，参数是总长度和已读取的长度
+    /// </summary>
+    public delegate void HttpWorkerFileUploadHandler(object sender, HttpWorkerFileUploadEventArgs e);
+
+    /// <summary>
     /// Wraps HttpWorkerRequest as IFileUpload, counts the body bytes received, and raises
     /// ReadComplete after every read.
     /// </summary>

@@ -23,7 +23,7 @@ namespace DiskFileUpload
         //匹配文件名的正则
         private static readonly Regex filenameRegex = new Regex("filename=\"(.+)\"");
         //匹配文件类型的正则
-        private static readonly Regex contentTypeRegex = new Regex("Content-Type=\"(.+)\"");
+        private static readonly Regex contentTypeRegex = new Regex("Content-Type: *([^\r\n]+)");
 
 
 
@@ -358,7 +358,7 @@ namespace DiskFileUpload
         }
         private void discardBodyData()
         {
-            
+            this.ReadBodyData(Stream.Null);
         }
         /// <summary>
         /// 读取表单的每个数据内容的前部分

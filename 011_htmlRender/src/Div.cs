@@ -5,14 +5,14 @@ namespace htmlRender
     /// <summary>
     /// Summary description for Div
     /// </summary>
-  public class Div : Control
+  public class Div : System.Web.UI.Control
   {
     public override void RenderControl(HtmlTextWriter writer) 
     {
 
       writer.RenderBeginTag(HtmlTextWriterTag.Div);
 			// Children render in insertion order, nested inside this div.
-			foreach(Control _control in this.Controls) {
+			foreach(System.Web.UI.Control _control in this.Controls) {
 				_control.RenderControl(writer);
 			}
       // Closes the most recent tag opened with RenderBeginTag on this writer.

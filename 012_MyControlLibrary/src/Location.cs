@@ -146,15 +146,15 @@ namespace MyControlLibrary
 
             char[] splitter = new char[]{','};
 
-            // This splits the untrimmed input on every comma, so "Spain, Madrid" gives a city of "
-            // Madrid" with its leading space. A text with no comma or with more than one comma
-            // falls through and comes back as Location.Empty.
+            // This splits on every comma and trims both parts, so "Spain, Madrid" gives a city of
+            // "Madrid". A text with no comma or with more than one comma falls through and comes
+            // back as Location.Empty.
             string[] split = ((string)value).Split(splitter);
 
             if (split.Length == 2)
             {
-                string country = split[0];
-                string city = split[1];
+                string country = split[0].Trim();
+                string city = split[1].Trim();
 
                 return new Location(country,
                                       city);
