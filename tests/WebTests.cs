@@ -117,14 +117,20 @@ namespace Tests
     }
 
     [Collection("web")]
-    public class OnlineUserTests
+    public abstract class WebTest
     {
-        readonly WebHost host;
+        protected readonly WebHost host;
 
-        public OnlineUserTests(WebHost host)
+        protected WebTest(WebHost host)
         {
             this.host = host;
         }
+    }
+
+    [Collection("web")]
+    public class OnlineUserTests : WebTest
+    {
+        public OnlineUserTests(WebHost host) : base(host) { }
 
         Browser SignIn(string user)
         {
@@ -172,14 +178,9 @@ namespace Tests
     }
 
     [Collection("web")]
-    public class ControlPageTests
+    public class ControlPageTests : WebTest
     {
-        readonly WebHost host;
-
-        public ControlPageTests(WebHost host)
-        {
-            this.host = host;
-        }
+        public ControlPageTests(WebHost host) : base(host) { }
 
         [Fact]
         public void UploadButtonPostsBackItsClick()
@@ -214,14 +215,9 @@ namespace Tests
     }
 
     [Collection("web")]
-    public class ZipProviderTests
+    public class ZipProviderTests : WebTest
     {
-        readonly WebHost host;
-
-        public ZipProviderTests(WebHost host)
-        {
-            this.host = host;
-        }
+        public ZipProviderTests(WebHost host) : base(host) { }
 
         [Fact]
         public void ArchiveServesCompiledPageAndStaticFileAndFallsThrough()
