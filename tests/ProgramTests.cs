@@ -97,8 +97,7 @@ namespace Tests
         public void NavigatorStepsBackAndForwardAndEnterDropsForwardHistory()
         {
             string output = Repo.Run("006_FolderNavigatorTest", "006_FolderNavigatorTest");
-            Assert.Equal(new[] { "4", "3", "2", "1", "....", "2", "3" }, Repo.Lines(output).Take(7));
-            Assert.Contains("InvalidOperationException: 后继中没有内容！", output);
+            Assert.Equal(new[] { "4", "3", "2", "1", "....", "2", "3", "后继中没有内容！", "" }, Repo.Lines(output));
         }
 
         [Fact]

@@ -83,6 +83,36 @@ namespace Tests
             }
         }
 
+        class UnknownLengthRequest : BodyWorkerRequest
+        {
+            public UnknownLengthRequest(byte[] body) : base(body, 0) { }
+
+            public override int GetTotalEntityBodyLength()
+            {
+                return 0;
+            }
+        }
+
+        [Fact]
+        public void BodyOfUnknownLengthIsStillParsed()
+        {
+            using (UploadFiles files = Program.Parse(new UnknownLengthRequest(Bytes(FieldPart("a", "b") + "--" + Boundary + "--\r\n")), Boundary))
+            {
+                Assert.Equal("b", files.Cast<FileItem>().Single().Value);
+                Assert.Equal(0, files.CompletePercent);
+            }
+        }
+
+        [Fact]
+        public void StreamCopyStopsAtTheEndOfTheBody()
+        {
+            byte[] body = Bytes("no parts, read as a plain stream");
+            MultipartStream stream = new MultipartStream(new HttpWorkderFileUpload(new BodyWorkerRequest(body, 4), Encoding.UTF8), Boundary, 1024);
+            MemoryStream copy = new MemoryStream();
+            stream.CopyTo(copy);
+            Assert.Equal(body, copy.ToArray());
+        }
+
         [Fact]
         public void BodyWithoutBoundaryHasNoParts()
         {

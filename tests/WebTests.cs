@@ -225,6 +225,7 @@ namespace Tests
             Browser browser = new Browser(host);
             Assert.Contains("Compiled as ASP.hello_aspx; 6 * 7 = 42.", browser.Get("/zip/Hello.aspx"));
             Assert.Equal("A static file inside the archive folder docs/.\n", browser.Get("/zip/docs/readme.txt"));
+            Assert.Contains("Compiled as ASP.hello_aspx; 6 * 7 = 42.", browser.Get("/Hello.aspx"));
             browser.Get("/zip/missing.txt");
             Assert.Equal(HttpStatusCode.NotFound, browser.Status);
         }

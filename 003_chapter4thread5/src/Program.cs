@@ -71,6 +71,7 @@ namespace chapter4_thread_5
                 // EndRead is called with the result passed to the callback, which runs on a pool
                 // thread, so the id printed here can differ from the main thread's.
                 int bytes = fs.EndRead(result);
+                fs.Close();
                 string chars = Encoding.UTF8.GetString(buffer, 0, bytes);
                 Console.WriteLine(chars);
                 Console.WriteLine();
@@ -102,6 +103,7 @@ namespace chapter4_thread_5
                 Console.WriteLine("第三步操作中。");
                 Console.WriteLine("线程的 Id: {0}", Thread.CurrentThread.ManagedThreadId);
                 int bytes = fs.EndRead(result);
+                fs.Close();
                 string chars = Encoding.UTF8.GetString(buffer, 0, bytes);
                 Console.WriteLine(chars);
                 Console.WriteLine();

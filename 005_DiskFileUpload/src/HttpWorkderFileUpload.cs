@@ -54,8 +54,8 @@ namespace DiskFileUpload
             // 49152 and then a read of 65536 gives 114688.
             position += read;
             // The percent is worked out in long, multiplying before dividing; e.g. 114688 * 100 /
-            // 1048576 = 10.
-            logger.Trace("Length: {0},  Position: {1}, Percent: {2}", length, position, (position * 100 / length));
+            // 1048576 = 10. A length of 0 (not known, as for a chunked body) gives 0.
+            logger.Trace("Length: {0},  Position: {1}, Percent: {2}", length, position, (length == 0 ? 0 : position * 100 / length));
             HttpWorkerFileUploadEventArgs arg = new HttpWorkerFileUploadEventArgs();
             arg.Length = length;
             arg.Position = position;

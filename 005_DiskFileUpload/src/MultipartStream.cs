@@ -161,8 +161,9 @@ namespace DiskFileUpload
 
         public override int ReadByte()
         {
-            // Stops at the total body length even if the buffer holds more bytes.
-            if (this.startIndex + this.bufferStart >= this.length)
+            // Stops at the total body length, when it is known (not 0), even if the buffer holds
+            // more bytes.
+            if (this.length > 0 && this.startIndex + this.bufferStart >= this.length)
                 return -1;
             if (this.bufferStart >= this.bufferEnd)
             {
@@ -189,7 +190,7 @@ namespace DiskFileUpload
                 if (available == 0)
                 {
                     // End of stream
-                    return -1;
+                    return 0;
                 }
             }
             // Returns at most what is already buffered and does not loop to fill count.

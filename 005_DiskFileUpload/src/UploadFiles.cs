@@ -46,8 +46,8 @@ namespace DiskFileUpload
         {
             // Position * 100 is computed in long before the cast, so large uploads do not
             // overflow; e.g. 524288 * 100 / 1048576 = 50. This matches the ReadComplete handler
-            // signature so it can subscribe to that event.
-            this.completePercent = (int)(e.Position * 100 / e.Length);
+            // signature so it can subscribe to that event. A length of 0 (not known) gives 0.
+            this.completePercent = e.Length == 0 ? 0 : (int)(e.Position * 100 / e.Length);
             logger.Trace("Percent: {0}", completePercent);
         }
 

@@ -22,7 +22,14 @@ namespace FolderNavigatorTest
             // Entering after stepping back is expected to drop the forward history, so the
             // following Next should not reach the earlier folders again.
             Navigator.Enter("5");
-            Console.WriteLine(Navigator.Next());
+            try
+            {
+                Console.WriteLine(Navigator.Next());
+            }
+            catch (InvalidOperationException e)
+            {
+                Console.WriteLine(e.Message);
+            }
         }
     }
 }

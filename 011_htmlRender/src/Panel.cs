@@ -12,12 +12,13 @@ namespace htmlRender
     }
 
     /// <summary>
-    /// Writes only an opening div tag; children in Controls are not visited.
+    /// Writes an empty div; the local Control class holds no children.
     /// </summary>
     public override void RenderControl(HtmlTextWriter writer)
     {
 
       writer.RenderBeginTag(HtmlTextWriterTag.Div);
+      writer.RenderEndTag();
     }
   }
 }

@@ -17,7 +17,7 @@ public class ZipVirtualPathProvider : VirtualPathProvider
     public ZipVirtualPathProvider()
     {
         fileRootPath = HttpRuntime.AppDomainAppPath;
-        virtualRootPath = HttpRuntime.AppDomainAppVirtualPath + "/";
+        virtualRootPath = VirtualPathUtility.AppendTrailingSlash(HttpRuntime.AppDomainAppVirtualPath);
 
         string zipPath = string.Format("{0}App_Data\\ZipSource.zip", fileRootPath);
         ZipFile zip = new ZipFile(zipPath);
@@ -167,10 +167,13 @@ public class ZipVirtualPathProvider : VirtualPathProvider
     }
 
     /// <summary>
-    /// No dependency is returned, so edits to the archive after startup are not picked up.
+    /// No dependency is returned for an archive item, so edits to the archive after startup are
+    /// not picked up; other paths take the next provider's dependency, as they take its files.
     /// </summary>
     public override CacheDependency GetCacheDependency(string virtualPath, IEnumerable virtualPathDependencies, DateTime utcStart)
     {
+        if (!SearchFile(root, virtualPath))
+            return Previous.GetCacheDependency(virtualPath, virtualPathDependencies, utcStart);
         return null;
     }
 
