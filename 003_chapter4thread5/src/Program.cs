@@ -17,7 +17,7 @@ namespace chapter4_thread_5
             // FileOptions.Asynchronous requests overlapped I/O so BeginRead does not tie up a
             // thread while the read is pending.
             FileStream fs = new FileStream(path, FileMode.Open, FileSystemRights.Read, FileShare.Read, 8, FileOptions.Asynchronous);
-            IAsyncResult ar = fs.BeginRead(buffer, 0, 0x1000, null, null);
+            IAsyncResult ar = fs.BeginRead(buffer, 0, buffer.Length, null, null);
             Console.WriteLine("第一步操作已经完成。现在主程序继续进行！");
             Console.WriteLine("线程的 Id: {0}", Thread.CurrentThread.ManagedThreadId);
             // EndRead blocks this thread until the read finishes, so it is the only wait needed
@@ -41,7 +41,7 @@ namespace chapter4_thread_5
             string path = "../../demo.log";
             byte[] buffer = new byte[0x1000];
             FileStream fs = new FileStream(path, FileMode.Open, FileSystemRights.Read, FileShare.Read, 8, FileOptions.Asynchronous);
-            IAsyncResult ar = fs.BeginRead(buffer, 0, 0x1000, null, null);
+            IAsyncResult ar = fs.BeginRead(buffer, 0, buffer.Length, null, null);
             Console.WriteLine("第一步操作已经完成。现在主程序继续进行！");
             Console.WriteLine("线程的 Id: {0}", Thread.CurrentThread.ManagedThreadId);
             // WaitOne blocks until the read signals completion; EndRead is still required
@@ -64,7 +64,7 @@ namespace chapter4_thread_5
             string path = "../../demo.log";
             byte[] buffer = new byte[0x1000];
             FileStream fs = new FileStream(path, FileMode.Open);
-            IAsyncResult ar = fs.BeginRead(buffer, 0, 0x1000, delegate (IAsyncResult result)
+            IAsyncResult ar = fs.BeginRead(buffer, 0, buffer.Length, delegate (IAsyncResult result)
             {
                 Console.WriteLine("第三步操作中。");
                 Console.WriteLine("线程的 Id: {0}", Thread.CurrentThread.ManagedThreadId);
@@ -98,7 +98,7 @@ namespace chapter4_thread_5
             string path = "../../demo.log";
             byte[] buffer = new byte[0x1000];
             FileStream fs = new FileStream(path, FileMode.Open, FileSystemRights.Read, FileShare.Read, 8, FileOptions.Asynchronous);
-            IAsyncResult ar = fs.BeginRead(buffer, 0, 0x1000, delegate (IAsyncResult result)
+            IAsyncResult ar = fs.BeginRead(buffer, 0, buffer.Length, delegate (IAsyncResult result)
             {
                 Console.WriteLine("第三步操作中。");
                 Console.WriteLine("线程的 Id: {0}", Thread.CurrentThread.ManagedThreadId);
