@@ -207,8 +207,7 @@ namespace DiskFileUpload
         /// <returns>返回可读的字符个数</returns>
         private int Available()
         {
-            int avaliable = this.bufferEnd - this.bufferStart;
-            return avaliable;
+            return this.bufferEnd - this.bufferStart;
         }
 
 
@@ -433,9 +432,7 @@ namespace DiskFileUpload
                    stream.WriteByte(b[0]);
                 }
             }
-            string c = null;
-            c = System.Text.Encoding.ASCII.GetString(stream.ToArray());
-            return c;
+            return System.Text.Encoding.ASCII.GetString(stream.ToArray());
         }
 
 
