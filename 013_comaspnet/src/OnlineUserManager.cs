@@ -27,9 +27,7 @@ namespace com.aspnet
         /// </summary>
         private void TimerCallback(object state)
         {
-            Dictionary<string, OnlineUserItem> syncVar = dict;
-
-            lock (syncVar)
+            lock (dict)
             {
                 // 复制当前的账号信息，然后遍历，过期的删除它
                 string[] keys = new string[dict.Keys.Count];

@@ -51,8 +51,6 @@ namespace com.aspnet
         private void Application_PostAuthenticateRequest(object sender, EventArgs e)
         {
             HttpContext context = HttpContext.Current;
-            HttpRequest request = context.Request;
-            HttpResponse response = context.Response;
 
             // Signed-in users are keyed by identity name, anonymous users by AnonymousID.
             string key = context.User.Identity.IsAuthenticated ? context.User.Identity.Name : context.Request.AnonymousID;
