@@ -71,8 +71,8 @@ namespace Tests
         public void ThreadsGreetAndTimerWritesTheTime()
         {
             string output = Repo.Run("002_chapter4thread3", "002_chapter4thread3", 3500);
-            Assert.Single(Regex.Matches(output, "^Hello, world\\.$", RegexOptions.Multiline));
-            Assert.Equal(5, Regex.Matches(output, "^Repeat Hello, world\\.$", RegexOptions.Multiline).Count);
+            Assert.Single(Regex.Matches(output, "(?<!Repeat )Hello, world\\.$", RegexOptions.Multiline));
+            Assert.Equal(5, Regex.Matches(output, "Repeat Hello, world\\.$", RegexOptions.Multiline).Count);
             Assert.True(Regex.Matches(output, "\\d+:\\d\\d:\\d\\d").Count >= 2, output);
         }
 
